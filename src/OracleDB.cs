@@ -268,8 +268,8 @@ namespace SysFrame
             this._SID = PublicGlobal.ReadString(this.sIniFilePath, Section, "SID", "");
             this._UserId = PublicGlobal.ReadString(this.sIniFilePath, Section, "UserId", "");
 
-            // The second host, port and protocol are stored, but ConnectOracle copies only the
-            // first set into the connection.
+            // With HOST2 set, ConnectOracle connects through the load-balanced form over both
+            // addresses.
             this._HOST2 = PublicGlobal.ReadString(this.sIniFilePath, Section, "HOST2", "");
             this._PORT2 = PublicGlobal.ReadString(this.sIniFilePath, Section, "PORT2", "1521");
             this._PROTOCOL2 = PublicGlobal.ReadString(this.sIniFilePath, Section, "PROTOCOL2", "TCP");
@@ -363,6 +363,10 @@ namespace SysFrame
             OracleConn._PROTOCOL = this._PROTOCOL;
             OracleConn._SID = this._SID;
             OracleConn._UserId = this._UserId;
+            OracleConn._HOST2 = this._HOST2;
+            OracleConn._PORT2 = this._PORT2;
+            OracleConn._PROTOCOL2 = this._PROTOCOL2;
+            OracleConn._UseBlance = !string.IsNullOrEmpty(this._HOST2);
             try
             {
                 OracleConn.Connect();
@@ -967,7 +971,7 @@ namespace SysFrame
                 Parameter[i].ParameterName = ds.Tables[0].Rows[i]["ARGUMENT_NAME"].ToString();
 
                 // Direction and type come from the caller's array, not from the looked-up in_out
-                // and data_type columns, and there is no return-value case here.
+                // and data_type columns; the return value gets its own parameter below.
                 switch (para[i].InOut)
                 {
                     case In:
@@ -1011,7 +1015,10 @@ namespace SysFrame
                 Parameter[i].Size = len;
                 cmd.Parameters.Add(Parameter[i]);
             }
-
+            OracleParameter ReturnParameter = new OracleParameter();
+            ReturnParameter.Direction = ParameterDirection.ReturnValue;
+            ReturnParameter.Size = 100;
+            cmd.Parameters.Add(ReturnParameter);
 
             try
             {
@@ -1031,6 +1038,7 @@ namespace SysFrame
                     para[i].OBJ = Parameter[i].Value;
                 }
             }
+            vReturn = ReturnParameter.Value;
             // Clearing the parameters releases them from the command before it goes out of scope.
             cmd.Parameters.Clear();
         }

@@ -1,4 +1,5 @@
 using System;
+using static SysFrame.OracleDB;
 
 namespace SysFrame{
 	public static partial class PublicGlobal
