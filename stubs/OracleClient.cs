@@ -15,10 +15,6 @@ namespace System.Data.OracleClient
 
     public sealed class OracleConnection : StubConnection
     {
-        public OracleConnection() { }
-
-        public OracleConnection(string connectionString) { ConnectionString = connectionString; }
-
         public OracleTransaction BeginTransaction() => new OracleTransaction(this, Pg.BeginTransaction());
 
         public OracleTransaction BeginTransaction(IsolationLevel il) => new OracleTransaction(this, Pg.BeginTransaction(il));

@@ -21,8 +21,6 @@ namespace System.Data.SqlClient
 
     public sealed class SqlParameter : StubParameter
     {
-        public SqlParameter() { }
-
         public SqlParameter(string parameterName, object value)
         {
             ParameterName = parameterName;
@@ -70,8 +68,6 @@ namespace System.Data.SqlClient
         internal SqlDataReader(NpgsqlDataReader pg) { Pg = pg; }
 
         public object this[string name] => Pg[name];
-
-        public bool IsClosed => Pg.IsClosed;
 
         public bool Read() => Pg.Read();
 

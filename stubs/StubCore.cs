@@ -13,7 +13,7 @@ namespace Stubs
     /// <summary>
     /// A provider's connection: its connection string names one or more addresses, tried in order until one opens.
     /// </summary>
-    public class StubConnection : IDisposable
+    public class StubConnection
     {
         internal NpgsqlConnection Pg;
 
@@ -43,8 +43,6 @@ namespace Stubs
         }
 
         public void Close() => Pg?.Close();
-
-        public void Dispose() => Pg?.Dispose();
 
         /// <summary>
         /// Npgsql connection strings for the addresses of an Oracle descriptor (HOST, PORT, SERVICE_NAME)
