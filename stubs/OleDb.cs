@@ -27,11 +27,9 @@ namespace System.Data.OleDb
         public OleDbType OleDbType { get; set; } = OleDbType.VarChar;
     }
 
-    public sealed class OleDbParameterCollection : StubParameterCollection { }
-
     public sealed class OleDbCommand : StubCommand
     {
-        public OleDbCommand() : base(new OleDbParameterCollection(), "", null) { }
+        public OleDbCommand() : base(new StubParameterCollection(), "", null) { }
     }
 
     public sealed class OleDbDataAdapter : StubDataAdapter

@@ -32,13 +32,11 @@ namespace System.Data.OracleClient
         public OracleType OracleType { get; set; } = OracleType.VarChar;
     }
 
-    public sealed class OracleParameterCollection : StubParameterCollection { }
-
     public sealed class OracleCommand : StubCommand
     {
         public OracleCommand() : this("", null) { }
 
-        public OracleCommand(string cmdText, OracleConnection connection) : base(new OracleParameterCollection(), cmdText, connection) { }
+        public OracleCommand(string cmdText, OracleConnection connection) : base(new StubParameterCollection(), cmdText, connection) { }
     }
 
     public sealed class OracleDataAdapter : StubDataAdapter { }
