@@ -30,6 +30,15 @@ namespace System.Data.OracleClient
     public sealed class OracleParameter : StubParameter
     {
         public OracleType OracleType { get; set; } = OracleType.VarChar;
+
+        // bpchar is PostgreSQL's char of any length; its plain char holds one character.
+        internal override string PgType => OracleType switch
+        {
+            OracleType.Number => "numeric",
+            OracleType.Char => "bpchar",
+            OracleType.DateTime => "timestamp",
+            _ => "varchar"
+        };
     }
 
     public sealed class OracleCommand : StubCommand

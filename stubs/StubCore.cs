@@ -121,6 +121,11 @@ namespace Stubs
         public int Size { get; set; }
 
         internal string Name => ParameterName.TrimStart('@', ':');
+
+        /// <summary>
+        /// The PostgreSQL type that a procedure's argument is cast to, as a provider converts a value to its declared type; null keeps the value's own.
+        /// </summary>
+        internal virtual string PgType => null;
     }
 
     public class StubParameterCollection : List<StubParameter>
@@ -131,7 +136,7 @@ namespace Stubs
 
     /// <summary>
     /// A provider's command. Text runs as written; a stored procedure runs as
-    /// select * from [package.]name(arg => value, ...), its In and InOut parameters passed by name,
+    /// select * from [package.]name(arg => value, ...), its In and InOut parameters passed by name and cast to their declared type,
     /// its Out and InOut parameters taking the result column of their own name and a ReturnValue the routine's result.
     /// PostgreSQL runs every command of a session inside its open transaction, so a command whose
     /// transaction has ended runs outside it.
@@ -166,7 +171,7 @@ namespace Stubs
                 foreach (StubParameter p in Parameters.Where(p => p.Direction == ParameterDirection.Input || p.Direction == ParameterDirection.InputOutput))
                 {
                     pg.Parameters.Add(new NpgsqlParameter { Value = p.Value ?? DBNull.Value });
-                    args.Add(p.Name + " => $" + pg.Parameters.Count);
+                    args.Add(p.Name + " => $" + pg.Parameters.Count + (p.PgType == null ? "" : "::" + p.PgType));
                 }
                 pg.CommandText = "select * from " + string.Join(".", parts.Skip(Math.Max(0, parts.Length - 2)))
                     + "(" + string.Join(", ", args) + ")";

@@ -136,7 +136,7 @@ namespace SysFrame.Tests
             OracleDB db = His();
             OracleDB.ProceduceParaType[] para =
             {
-                new OracleDB.ProceduceParaType { OBJ = 5m, DataType = OracleDB.Number, InOut = OracleDB.In },
+                new OracleDB.ProceduceParaType { OBJ = "5", DataType = OracleDB.Number, InOut = OracleDB.In },
                 new OracleDB.ProceduceParaType { OBJ = "y", DataType = OracleDB.Varchar2, InOut = OracleDB.InOut },
                 new OracleDB.ProceduceParaType { OBJ = "", DataType = OracleDB.Varchar2, InOut = OracleDB.Out }
             };
@@ -144,7 +144,7 @@ namespace SysFrame.Tests
             db.ExecuteProcedure("HIS", "PK_SYSFRAME_TEST", "SPLIT", ref para, ref vReturn);
             Assert.Equal(new object[] { "y-5", "10" }, new[] { para[1].OBJ, para[2].OBJ });
 
-            OracleDB.ProceduceParaType[] twice = { new OracleDB.ProceduceParaType { OBJ = 7m, DataType = OracleDB.Number, InOut = OracleDB.In } };
+            OracleDB.ProceduceParaType[] twice = { new OracleDB.ProceduceParaType { OBJ = "7", DataType = OracleDB.Number, InOut = OracleDB.In } };
             db.ExecuteProcedure("", "pk_sysframe_test", "twice", ref twice, ref vReturn);
             Assert.Equal(14m, vReturn);
         }
