@@ -20,11 +20,11 @@ namespace SysFrame
         protected  string  connectionstring;
 
         /// <summary>
-        /// 默认构造函数
+        /// 默认构造函数(连接字符串取自程序目录下app.ini的DB_LAJK段ConnectionString)
         /// </summary>
         public SqlClass()
         {
-            connectionstring = "Data Source=100.100.100.100;Initial Catalog=db_lajk;User ID=sa";
+            connectionstring = PublicGlobal.ReadString(AppDomain.CurrentDomain.BaseDirectory + "app.ini", "DB_LAJK", "ConnectionString", "");
 
             Connection = new SqlConnection(connectionstring);
         }
@@ -49,7 +49,7 @@ namespace SysFrame
             {
                 if (Connection == null)
                 {
-                    connectionstring = "Data Source=100.100.100.100;Initial Catalog=db_lajk;User ID=sa";
+                    connectionstring = PublicGlobal.ReadString(AppDomain.CurrentDomain.BaseDirectory + "app.ini", "DB_LAJK", "ConnectionString", "");
 
                     Connection = new SqlConnection(connectionstring);
                 }
@@ -99,8 +99,16 @@ namespace SysFrame
             }
 
             // Closing the reader also closes the connection, so the caller must close or dispose
-            // it to release the connection.
-            dataReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            // it to release the connection; without a reader the connection is closed here.
+            try
+            {
+                dataReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                Connection.Close();
+                throw;
+            }
             
             return dataReader;
         }
@@ -122,7 +130,8 @@ namespace SysFrame
                     Connection.Open();
                 }
 
-                // The procedure's changes are committed only if it finishes without error.
+                // The procedure's changes are committed only if it finishes without error; on an
+                // error they are rolled back and the exception reaches the caller.
                 SqlTransaction TExcuteSql = Connection.BeginTransaction();
                 try
                 {
@@ -138,10 +147,7 @@ namespace SysFrame
                     if (TExcuteSql != null)
                     {
                         TExcuteSql.Rollback();
-                        // On failure the rollback runs and the count of zero is returned rather
-                        // than an exception; any exception in this block ends up as 0 through the
-                        // outer catch.
-                        return effect;
+                        throw;
                     }
                     throw ex;
                 }
@@ -157,7 +163,7 @@ namespace SysFrame
             }
             catch (Exception )
             {
-                return 0;
+                throw;
             }
 
 
@@ -269,7 +275,7 @@ namespace SysFrame
             catch
             {
                 Connection.Close();
-                return null;
+                throw;
             }
             finally
             {

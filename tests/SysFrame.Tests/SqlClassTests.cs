@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.SqlClient;
 using Xunit;
@@ -57,7 +58,7 @@ namespace SysFrame.Tests
         [Fact]
         public void Sql_RunsAsWritten()
         {
-            SqlClass sql = new SqlClass(Lajk);
+            SqlClass sql = new SqlClass();
             sql.GetEffect("p_sqlclass_add", Row(1, "a"));
             Assert.Equal("a", sql.RunSql("select name from t_sqlclass", "names").Tables["names"].Rows[0]["name"]);
             using (SqlDataReader reader = sql.RunSql("select name from t_sqlclass"))
@@ -70,15 +71,16 @@ namespace SysFrame.Tests
         }
 
         [Fact]
-        public void Failures_RollBackOrGiveNull()
+        public void Failures_RollBackThrowOrGiveNull()
         {
             SqlClass sql = new SqlClass(Lajk);
-            Assert.Equal(0, sql.GetEffect("p_sqlclass_fail", new[] { new SqlParameter("@new_id", 9) }));
+            Assert.Contains("p_sqlclass_fail", Assert.ThrowsAny<Exception>(() => sql.GetEffect("p_sqlclass_fail", new[] { new SqlParameter("@new_id", 9) })).Message);
             Assert.Equal(0, Rows());
+            Assert.ThrowsAny<Exception>(() => new SqlClass("Data Source=127.0.0.1,1;Initial Catalog=db_lajk").GetEffect("p_sqlclass_add", Row(1, "a")));
             Assert.Null(sql.GetDataSet("p_no_such_procedure", null, "items"));
             Assert.Null(sql.RunSql("select * from no_such_table", "items"));
             Assert.Null(sql.RunSql("select * from no_such_table"));
-            Assert.Null(sql.GetObjectByRunSQL("select * from no_such_table"));
+            Assert.ThrowsAny<Exception>(() => sql.GetObjectByRunSQL("select * from no_such_table"));
             Assert.Equal(ConnectionState.Closed, sql._sqlConn.State);
         }
 
