@@ -572,6 +572,11 @@ namespace SysFrame
                 ExceptionError v_Exception = new ExceptionError("执行查询失败(" + cmdOracle + ")", e);
                 throw v_Exception;
             }
+            finally
+            {
+                cmd.Dispose();
+                adp.Dispose();
+            }
 
             return ds;
         }
@@ -607,6 +612,10 @@ namespace SysFrame
             {
                 ExceptionError v_Exception = new ExceptionError("执行命令失败(" + cmdOracle + ")", e);
                 throw v_Exception;
+            }
+            finally
+            {
+                cmd.Dispose();
             }
         }
 
@@ -1009,8 +1018,8 @@ namespace SysFrame
 
                 Parameter[i].Value = para[i].OBJ;
                 // Size is the byte length of the value with a floor of 100, e.g. a 30-byte value
-                // gets 100 and a 250-byte one gets 250; OBJ must not be null here.
-                int len = PublicGlobal.GetStringByte(para[i].OBJ.ToString());
+                // gets 100 and a 250-byte one gets 250; a null OBJ counts as empty.
+                int len = PublicGlobal.GetStringByte(Convert.ToString(para[i].OBJ));
                 if (len <= 100) len = 100;
                 Parameter[i].Size = len;
                 cmd.Parameters.Add(Parameter[i]);
@@ -1026,6 +1035,7 @@ namespace SysFrame
             }
             catch (Exception e)
             {
+                cmd.Dispose();
                 v_Exception = new ExceptionError("执行过程" + sPackageName + "." + sProName + "过程失败！", e);
                 throw v_Exception;
             }
@@ -1041,6 +1051,7 @@ namespace SysFrame
             vReturn = ReturnParameter.Value;
             // Clearing the parameters releases them from the command before it goes out of scope.
             cmd.Parameters.Clear();
+            cmd.Dispose();
         }
 
         #endregion

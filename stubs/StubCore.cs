@@ -222,10 +222,15 @@ namespace Stubs
     /// <summary>
     /// A provider's data adapter: Fill and Update hand on to NpgsqlDataAdapter.
     /// </summary>
-    public class StubDataAdapter
+    public class StubDataAdapter : IDisposable
     {
         public StubCommand SelectCommand { get; set; }
         public StubCommand UpdateCommand { get; set; }
+
+        /// <summary>
+        /// Nothing to release: each Fill and Update makes its own NpgsqlDataAdapter.
+        /// </summary>
+        public void Dispose() { }
 
         public int Fill(DataSet dataSet) => new NpgsqlDataAdapter(SelectCommand.ToPg()).Fill(dataSet);
 

@@ -176,7 +176,7 @@ namespace SysFrame.DB
                     sConn = "Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL= "
                         + this._PROTOCOL + ")(HOST= " + this._HOST + ")(PORT=" + this._PORT + "))(ADDRESS=(PROTOCOL= "
                         + this._PROTOCOL2 + ")(HOST= " + this._HOST2 + ")(PORT=" + this._PORT2 + ")))"
-                        + "(LOAD_BLANCE = yes)(CONNECT_DATA=(SERVER=DEDICATED)(SERVICE_NAME = " + this._SID
+                        + "(LOAD_BALANCE = yes)(CONNECT_DATA=(SERVER=DEDICATED)(SERVICE_NAME = " + this._SID
                         + ")(FAILOVER_MODE=(TYPE=SELECT)(METHOD=basic)))); User Id="
                         + this._UserId + ";Password=" + MyPassWord + ";Pooling=" + this._Pooling + ";";
                 }
@@ -196,7 +196,7 @@ namespace SysFrame.DB
                     sConn = "Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL= "
                         + this._PROTOCOL + ")(HOST= " + this._HOST + ")(PORT=" + this._PORT + "))(ADDRESS=(PROTOCOL= "
                         + this._PROTOCOL2 + ")(HOST= " + this._HOST2 + ")(PORT=" + this._PORT2 + ")))"
-                        + "(LOAD_BLANCE = yes)(CONNECT_DATA=(SERVER=DEDICATED)(SERVICE_NAME = " + this._SID
+                        + "(LOAD_BALANCE = yes)(CONNECT_DATA=(SERVER=DEDICATED)(SERVICE_NAME = " + this._SID
                         + ")(FAILOVER_MODE=(TYPE=SELECT)(METHOD=basic)))); User Id="
                         + this._UserId + ";Password=" + this._Password + ";Pooling=" + this._Pooling + ";";
                 }

@@ -38,6 +38,12 @@ namespace SysFrame.Tests
             balanced._PROTOCOL2 = "TCP";
             balanced.Connect();
             Assert.Equal(ConnectionState.Open, balanced.ConnStatus);
+            Assert.Contains("(LOAD_BALANCE = yes)", balanced._OraCon.ConnectionString);
+            balanced.DisConnect();
+            balanced._UseEncript = false;
+            balanced._Password = "his";
+            balanced.Connect();
+            Assert.Contains("(LOAD_BALANCE = yes)", balanced._OraCon.ConnectionString);
 
             OracleDB fromIni = new OracleDB(Db.Ini, "BALANCE");
             fromIni.ConnectOracle();

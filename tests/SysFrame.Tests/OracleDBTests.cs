@@ -138,7 +138,7 @@ namespace SysFrame.Tests
             {
                 new OracleDB.ProceduceParaType { OBJ = "5", DataType = OracleDB.Number, InOut = OracleDB.In },
                 new OracleDB.ProceduceParaType { OBJ = "y", DataType = OracleDB.Varchar2, InOut = OracleDB.InOut },
-                new OracleDB.ProceduceParaType { OBJ = "", DataType = OracleDB.Varchar2, InOut = OracleDB.Out }
+                new OracleDB.ProceduceParaType { DataType = OracleDB.Varchar2, InOut = OracleDB.Out }
             };
             object vReturn = null;
             db.ExecuteProcedure("HIS", "PK_SYSFRAME_TEST", "SPLIT", ref para, ref vReturn);
