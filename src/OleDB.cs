@@ -19,8 +19,8 @@ namespace SysFrame
         }
         /// <summary>
         /// The connection and the command below are created once and reused by every method.
-        /// Properties set on the command, such as Transaction, CommandType and Parameters, carry
-        /// over from one call to the next.
+        /// Each method sets the command's text and type, clears its parameters and, while a
+        /// transaction is open, attaches it before it runs.
         /// </summary>
         private OleDbConnection OleCon = new OleDbConnection();
         /// <summary>
@@ -196,15 +196,15 @@ namespace SysFrame
             InitPara();
             this.sIniFilePath = IniFilePath;
             this.sSection = Section;
-            // All keys are read from the HIS section. Missing keys fall back to these defaults,
+            // All keys are read from the given section. Missing keys fall back to these defaults,
             // for example PORT 1521, PROTOCOL TCP, SID and UserId his, and Pooling false.
-            this._HOST = PublicGlobal.ReadString(this.sIniFilePath, "HIS", "HOST", "");
-            this._Password = PublicGlobal.ReadString(this.sIniFilePath, "HIS", "Password", "");
-            this._Pooling = PublicGlobal.ReadString(this.sIniFilePath, "HIS", "Pooling", "false");
-            this._PORT = PublicGlobal.ReadString(this.sIniFilePath, "HIS", "PORT", "1521");
-            this._PROTOCOL = PublicGlobal.ReadString(this.sIniFilePath, "HIS", "PROTOCOL", "TCP");
-            this._SID = PublicGlobal.ReadString(this.sIniFilePath, "HIS", "SID", "his");
-            this._UserId = PublicGlobal.ReadString(this.sIniFilePath, "HIS", "UserId", "his");
+            this._HOST = PublicGlobal.ReadString(this.sIniFilePath, this.sSection, "HOST", "");
+            this._Password = PublicGlobal.ReadString(this.sIniFilePath, this.sSection, "Password", "");
+            this._Pooling = PublicGlobal.ReadString(this.sIniFilePath, this.sSection, "Pooling", "false");
+            this._PORT = PublicGlobal.ReadString(this.sIniFilePath, this.sSection, "PORT", "1521");
+            this._PROTOCOL = PublicGlobal.ReadString(this.sIniFilePath, this.sSection, "PROTOCOL", "TCP");
+            this._SID = PublicGlobal.ReadString(this.sIniFilePath, this.sSection, "SID", "his");
+            this._UserId = PublicGlobal.ReadString(this.sIniFilePath, this.sSection, "UserId", "his");
             // Both constructors turn encryption on, overriding the field's false initializer. The
             // stored password is therefore expected in encrypted form.
             this.UseEncript = true;
@@ -450,6 +450,9 @@ namespace SysFrame
             OleCmd.Connection = OleCon;
             OleCmd.CommandText = cmdOle;
             OleCmd.CommandType = CommandType.Text;
+            OleCmd.Parameters.Clear();
+            if (TransStatus == OleTransStatus.Begin)
+                OleCmd.Transaction = OleTrans;
             // The adapter opens and closes the connection itself only when it is closed. Here
             // ConnectOle has already opened it, so it stays open after Fill.
             OleDbDataAdapter oleda = new OleDbDataAdapter(OleCmd);
@@ -489,6 +492,7 @@ namespace SysFrame
             if (TransStatus == OleTransStatus.Begin)
                 OleCmd.Transaction = OleTrans;
             OleCmd.CommandType = CommandType.Text;
+            OleCmd.Parameters.Clear();
 
             try
             {
@@ -516,10 +520,12 @@ namespace SysFrame
                 || StatusHis == ConnectionState.Broken)
                 ConnectOle();
             // Runs the Oracle procedure with CommandType StoredProcedure on the shared command.
-            // The query and update methods set CommandType back to Text before they run.
+            // The other methods set CommandType back to Text and clear the parameters before they run.
             OleCmd.CommandText = "sys.dbms_application_info.set_client_info";
             OleCmd.Connection = OleCon;
             OleCmd.CommandType = CommandType.StoredProcedure;
+            if (TransStatus == OleTransStatus.Begin)
+                OleCmd.Transaction = OleTrans;
             OleDbParameter paraClienInfo = new OleDbParameter();
             paraClienInfo.Value = ClientUser;
             paraClienInfo.OleDbType = OleDbType.VarChar;
@@ -557,6 +563,8 @@ namespace SysFrame
             // single-table query whose results include a key column.
             OleCmd.CommandText = sSql;
             OleCmd.Connection = OleCon;
+            OleCmd.CommandType = CommandType.Text;
+            OleCmd.Parameters.Clear();
             if (TransStatus == OleTransStatus.Begin)
                 OleCmd.Transaction = OleTrans;
             OleDbDataAdapter da = new OleDbDataAdapter(OleCmd);

@@ -20,6 +20,9 @@ namespace SysFrame.Tests
             Assert.Equal(1, db.HIS_SaveData(data, "select id, name from t_sysframe"));
             Assert.Equal("changed", Db.Exec(Db.His, "select name from t_sysframe where id = 1"));
             db.Set_Client_Info("S0007");
+            data.Rows[1]["name"] = "after";
+            Assert.Equal(1, db.HIS_SaveData(data, "select id, name from t_sysframe"));
+            Assert.Equal("after", Db.Exec(Db.His, "select name from t_sysframe where id = 2"));
             Assert.Equal("S0007", db.ExecuteSelectCmd("select current_setting('application_name') ci from dual").Tables[0].Rows[0]["ci"]);
             Assert.Equal(DateTime.Now.ToString("yyyy"), db.GetSysDate("YYYY"));
             Assert.InRange(db.GetSysDate(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
@@ -55,6 +58,8 @@ namespace SysFrame.Tests
         {
             Assert.StartsWith("连接数据库失败_OleDB - 127.0.0.1",
                 Assert.Throws<ExceptionError>(() => new OleDB("127.0.0.1", "6VB0dk0IQqHgav3wkuVilQ==", "", "1", "TCP", "his", "his").ConnectOle()).Message);
+            Assert.StartsWith("连接数据库失败_OleDB - 127.0.0.1",
+                Assert.Throws<ExceptionError>(() => new OleDB(Db.Ini, "REFUSED").ConnectOle()).Message);
             OleDB db = new OleDB(Db.Ini, "HIS");
             Assert.Equal("执行查询失败(select * from no_such_table)",
                 Assert.Throws<ExceptionError>(() => db.ExecuteSelectCmd("select * from no_such_table")).Message);
