@@ -44,8 +44,7 @@ namespace SysFrame
         {
             // Every constructor writes to the error log at once, whether or not the exception is
             // ever thrown. This form has no message of its own, so it logs the base ToString text.
-            string sMessage = base.ToString();
-            PublicGlobal.ErrorLog(sMessage);
+            PublicGlobal.ErrorLog(base.ToString());
         }
 
         /// <summary>
@@ -117,8 +116,7 @@ namespace SysFrame
         /// <returns></returns>
         public override string ToString()
         {
-            string sMessage = base.ToString();
-            return sMessage;
+            return base.ToString();
         }
 
         public override string Message

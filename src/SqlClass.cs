@@ -333,7 +333,7 @@ namespace SysFrame
             {
                 // Exception text is appended, so a procedure error and a parse failure can both
                 // appear.
-                ERROR = ERROR + ex1.Message.ToString();
+                ERROR = ERROR + ex1.Message;
             }
             finally
             {
@@ -379,7 +379,7 @@ namespace SysFrame
             }
             catch (Exception ex1)
             {
-                ERROR = ERROR + ex1.Message.ToString();
+                ERROR = ERROR + ex1.Message;
             }
             finally
             {

@@ -235,8 +235,7 @@ namespace SysFrame.DB
             {
                 // Any other failure is wrapped, and the ExceptionError constructor writes it to
                 // the log before it is thrown.
-                string sMessage = "数据库连接失败";
-                ExceptionError ee = new ExceptionError(sMessage, ex);
+                ExceptionError ee = new ExceptionError("数据库连接失败", ex);
                 throw ee;
             }
         }
@@ -256,8 +255,7 @@ namespace SysFrame.DB
             }
             catch (Exception ex)
             {
-                string sMessage = "数据库断开失败";
-                ExceptionError ee = new ExceptionError(sMessage, ex);
+                ExceptionError ee = new ExceptionError("数据库断开失败", ex);
                 throw ee;
             }
         }
@@ -280,8 +278,7 @@ namespace SysFrame.DB
             }
             catch (Exception ex)
             {
-                string sMessage = "事务开启失败";
-                ExceptionError ee = new ExceptionError(sMessage, ex);
+                ExceptionError ee = new ExceptionError("事务开启失败", ex);
                 throw ee;
             }
         }
@@ -305,8 +302,7 @@ namespace SysFrame.DB
             }
             catch (Exception ex)
             {
-                string sMessage = "事务开启失败";
-                ExceptionError ee = new ExceptionError(sMessage, ex);
+                ExceptionError ee = new ExceptionError("事务开启失败", ex);
                 throw ee;
             }
         }

@@ -43,29 +43,24 @@ namespace SysFrame.DB
         // 事务提交
         public void CommitTrans()
         {
-            ExceptionError ExpErr;
-
             try
             {
                 Trans.Commit();
             }
             catch (ExceptionError ee)
             {
-                ExpErr = ee;
-                throw ExpErr;
+                throw ee;
             }
             catch (Exception E)
             {
                 // Any other failure is wrapped with the message 事务提交失败 and the original as the
                 // inner exception.
-                ExpErr = new ExceptionError("事务提交失败", E);
-                throw ExpErr;
+                throw new ExceptionError("事务提交失败", E);
             }
         }
         // 事务回滚
         public void RollbackTrans()
         {
-            ExceptionError ExpErr;
             try
             {
                 Trans.Rollback();
@@ -75,13 +70,11 @@ namespace SysFrame.DB
             }
             catch (ExceptionError ee)
             {
-                ExpErr = ee;
-                throw ExpErr;
+                throw ee;
             }
             catch (Exception E)
             {
-                ExpErr = new ExceptionError("事务回滚失败", E);
-                throw ExpErr;
+                throw new ExceptionError("事务回滚失败", E);
             }
         }
 
