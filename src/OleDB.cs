@@ -526,16 +526,16 @@ namespace SysFrame
             OleCmd.CommandType = CommandType.StoredProcedure;
             if (TransStatus == OleTransStatus.Begin)
                 OleCmd.Transaction = OleTrans;
-            OleDbParameter paraClienInfo = new OleDbParameter();
-            paraClienInfo.Value = ClientUser;
-            paraClienInfo.OleDbType = OleDbType.VarChar;
-            paraClienInfo.Direction = ParameterDirection.Input;
-            paraClienInfo.ParameterName = "CLIENT_INFO";
+            OleDbParameter paraClientInfo = new OleDbParameter();
+            paraClientInfo.Value = ClientUser;
+            paraClientInfo.OleDbType = OleDbType.VarChar;
+            paraClientInfo.Direction = ParameterDirection.Input;
+            paraClientInfo.ParameterName = "CLIENT_INFO";
 
             // The shared command may hold parameters from an earlier call, so they are cleared
             // before the single CLIENT_INFO parameter is added.
             OleCmd.Parameters.Clear();
-            OleCmd.Parameters.Add(paraClienInfo);
+            OleCmd.Parameters.Add(paraClientInfo);
 
             try
             {

@@ -132,30 +132,30 @@ namespace SysFrame
 
                 // The procedure's changes are committed only if it finishes without error; on an
                 // error they are rolled back and the exception reaches the caller.
-                SqlTransaction TExcuteSql = Connection.BeginTransaction();
+                SqlTransaction TExecuteSql = Connection.BeginTransaction();
                 try
                 {
                     SqlCommand cmd = BuilderQueryCommand(storedProcName, parameters);
-                    cmd.Transaction = TExcuteSql;
+                    cmd.Transaction = TExecuteSql;
                     effect = cmd.ExecuteNonQuery();
-                    TExcuteSql.Commit();
+                    TExecuteSql.Commit();
                     Connection.Close();
                     return effect;
                 }
                 catch (Exception ex)
                 {
-                    if (TExcuteSql != null)
+                    if (TExecuteSql != null)
                     {
-                        TExcuteSql.Rollback();
+                        TExecuteSql.Rollback();
                         throw;
                     }
                     throw ex;
                 }
                 finally
                 {
-                    if (TExcuteSql != null)
+                    if (TExecuteSql != null)
                     {
-                        TExcuteSql.Dispose();
+                        TExecuteSql.Dispose();
                     }
                     // Closes on every path, including after the explicit close on success.
                     Connection.Close();

@@ -286,15 +286,15 @@ namespace SysFrame.DB
         /// <summary>
         /// 以指定的事物的隔离级别开启事务
         /// </summary>
-        /// <param name="isloationLevel">隔离级别 System.Data.IsolationLevel  </param>
+        /// <param name="isolationLevel">隔离级别 System.Data.IsolationLevel  </param>
         /// <returns></returns>
-        public OracleTransaction BeginTrans(IsolationLevel isloationLevel)
+        public OracleTransaction BeginTrans(IsolationLevel isolationLevel)
         {
             try
             {
                 // Same as the parameterless overload, with the caller's isolation level passed
                 // through to the provider.
-                return this.OraCon.BeginTransaction(isloationLevel);
+                return this.OraCon.BeginTransaction(isolationLevel);
             }
             catch (ExceptionError ee)
             {
