@@ -5,7 +5,7 @@ using System.Data.OleDb;
 namespace SysFrame
 {
     /// <summary>
-    /// OleDB数据Database操作类
+    /// OleDB数据库操作类
     /// </summary>
     public class OleDB
     {
@@ -121,7 +121,7 @@ namespace SysFrame
         private string Password;
 
         /// <summary>
-        /// Pooling 产生系统控制内存中database队列状态 true-开启队列模式 false-关闭队列模式
+        /// Pooling 产生系统控制内存中数据库队列状态 true-开启队列模式 false-关闭队列模式
         /// </summary>
         public string _Pooling
         {

@@ -5,7 +5,7 @@ using System.Data.OracleClient;
 namespace SysFrame.DB
 {
     /// <summary>
-    /// Oracle数据Database操作类
+    /// Oracle数据库操作类
     /// </summary>
     public class Oracle
     {
@@ -92,7 +92,7 @@ namespace SysFrame.DB
         }
 
         /// <summary>
-        /// Pooling 产生系统控制内存中 databse队列状态 true-开启队列模式 false-关闭队列模式
+        /// Pooling 产生系统控制内存中数据库队列状态 true-开启队列模式 false-关闭队列模式
         /// </summary>
         public string _Pooling
         {
@@ -145,7 +145,7 @@ namespace SysFrame.DB
         private OracleConnection OraCon;
         
         /// <summary>
-        /// Oracle数据库Database操作类
+        /// Oracle数据库操作类
         /// </summary>
         public Oracle()
         {
